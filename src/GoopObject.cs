@@ -1,5 +1,5 @@
 using System;
-using FennovoUtils.Utils;
+using LanreNo.Utils;
 using UnityEngine;
 using Random = UnityEngine.Random;
 

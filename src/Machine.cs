@@ -1,4 +1,4 @@
-using FennovoUtils.Utils;
+using LanreNo.Utils;
 using UnityEngine;
 using Random = UnityEngine.Random;
 
