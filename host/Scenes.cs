@@ -85,11 +85,11 @@ public static class Scenes
         Item("Soap 2", 2, 30);
 
         var red = new Material { name = "Red light" };
-        GameObject goop = Obj("Goop", size: 1);
-        Add<GoopObject>(goop, "_rb", goop.AddComponent<Rigidbody>(), "_cleanAudio", Sound("Clean", goop));
-        Engine.Prefab(goop);
         for (int m = 1; m <= 3; m++)
         {
+            GameObject goop = Obj("Goop " + m, size: 1);
+            Add<GoopObject>(goop, "_rb", goop.AddComponent<Rigidbody>(), "_cleanAudio", Sound("Clean", goop));
+            Engine.Prefab(goop);
             float z = 34 + 10 * m;
             GameObject machine = Obj("Machine " + m, 10, z, "Machine", 2);
             Add<Machine>(machine, "_progress", Progress, "_achievementManager", achievementManager,
@@ -112,7 +112,7 @@ public static class Scenes
         MamaDuck Mama(string name, float x, float z, bool visible)
         {
             GameObject mama = Obj(name, x, z, size: 1.5f);
-            GameObject visual = Obj(name + " visual", x, z, parent: mama.transform);
+            GameObject visual = Obj(name + " visual", x, z);
             visual.SetActive(visible);
             mama.GetComponent<Collider>().enabled = visible;
             return Add<MamaDuck>(mama, "_progress", Progress, "_inputActions", Actions, "_achievementManager", achievementManager,

@@ -14,7 +14,7 @@ namespace UnityEngine
         private Quaternion _localRotation = Quaternion.identity;
         internal readonly List<Transform> children = new();
 
-        public Transform parent { get => _parent; set => SetParent(value); }
+        public Transform parent => _parent;
 
         public Vector3 position
         {

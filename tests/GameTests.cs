@@ -60,7 +60,7 @@ public class GameTests
         }
     }
 
-    private static int Goop(int machine) => Engine.objects.Count(o => o.transform.parent?.name == "Goop of machine " + machine);
+    private static GameObject[] Blobs(int machine) => Engine.objects.Where(o => o.name == $"Goop {machine}(Clone)").ToArray();
 
     [Fact]
     public void StartMenuHoverSoundsPlayLoadsThePondAndQuitStops()
@@ -105,6 +105,9 @@ public class GameTests
         Play("move 0 1 2");
         Assert.True(At("Duckling 1").z > before + 2);
         Assert.Equal(0, At("Duckling 1").x, 3);
+        Teleport(5, 0);
+        Teleport(At("Duckling 5").x, At("Duckling 5").z);
+        Assert.Equal(10, Player.Ducklings.Count);
     }
 
     [Fact]
@@ -175,18 +178,18 @@ public class GameTests
     {
         InPond(0, 0);
         Play("wait 4.3");
-        Assert.Equal(0, Goop(1));
+        Assert.Empty(Blobs(1));
         Play("wait 0.4");
-        Assert.Equal(1, Goop(1));
+        Assert.Single(Blobs(1));
         Clog(1);
         Vector3[] clogPoints = Engine.objects.Where(o => o.name == "Clog point").Take(5).Select(o => o.transform.position).ToArray();
         Assert.All(clogPoints, point => Assert.Contains(Engine.objects, o => o.name == "Branch" && o.transform.position == point));
         Assert.Equal(1, Progress.ProgressCount);
         Assert.Equal("Red light", Find("Bulb").GetComponent<MeshRenderer>().material.name);
         Assert.Equal("Red light", Find("Robot light").GetComponent<MeshRenderer>().material.name);
-        int goop = Goop(1);
+        Assert.Single(Blobs(1));
         Play("wait 30");
-        Assert.Equal(goop, Goop(1));
+        Assert.Single(Blobs(1));
         Assert.Single(_output.ToString().Split('\n'), line => line.Contains("Sound: Success"));
     }
 
@@ -198,7 +201,7 @@ public class GameTests
         Clog(1);
         Teleport(2, 28);
         Play("take");
-        foreach (GameObject blob in Engine.objects.Where(o => o.transform.parent?.name == "Goop of machine 1").ToList())
+        foreach (GameObject blob in Blobs(1))
         {
             Assert.False(Progress.Ach_CleanedGoop.Done);
             Teleport(blob.transform.position.x, blob.transform.position.z - 0.8f);
@@ -218,12 +221,12 @@ public class GameTests
                 Teleport(x, 28 + 2 * i);
                 Play("take", "eat");
             }
-        Teleport(6, 44);
-        Play("take", "eat");
         Assert.True(Progress.Ach_EatAllTrash.Done);
         Assert.True(Progress.Ach_Eat5Sticks.Done);
+        Teleport(6, 44);
+        Play("take", "eat");
         Assert.Equal(2, Progress.AchievementsCollected);
-        Assert.InRange(Progress.PlayTime, 10, 12);
+        Assert.InRange(Progress.PlayTime, 11, 12);
     }
 
     [Fact]
@@ -285,12 +288,12 @@ public class GameTests
     {
         InPond(0, 0);
         Play("wait 6");
-        Vector3 blob = Engine.objects.Single(o => o.transform.parent?.name == "Goop of machine 1").transform.position;
+        Vector3 blob = Assert.Single(Blobs(1)).transform.position;
         Play("wait 0.5");
-        Assert.Equal(blob, Engine.objects.Single(o => o.transform.parent?.name == "Goop of machine 1").transform.position);
+        Assert.Equal(blob, Assert.Single(Blobs(1)).transform.position);
         Assert.Contains("Outside Bounds!", _output.ToString());
         Play("wait 20");
-        Assert.Equal(2, Goop(1));
+        Assert.Equal(2, Blobs(1).Length);
     }
 
     [Fact]
