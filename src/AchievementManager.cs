@@ -35,7 +35,7 @@ public class AchievementManager : MonoBehaviour
     public void Ach_EatKey() => Unlock(_progress.Ach_EatKey, nameof(Ach_EatKey));
 
     /// <summary>
-    /// Raised by the player after eating a branch or trash.
+    /// Runs when the player has eaten a branch or trash.
     /// </summary>
     private void CheckAchievementNumbers()
     {

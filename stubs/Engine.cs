@@ -94,7 +94,7 @@ namespace UnityEngine
         private static void Broadcast(string message)
         {
             foreach (MonoBehaviour behaviour in Active<MonoBehaviour>())
-                if (behaviour.on) behaviour.Send(message);
+                if (behaviour.on && behaviour.started) behaviour.Send(message);
         }
 
         /// <summary>
