@@ -70,8 +70,12 @@ public static class Program
                 Engine.PressEscape();
                 Run(0.5f);
             }
-            // The mouse over a button, and what the button's click calls.
-            else if (words[0] == "hover") Find(words[1]).SendMessage("OnMouseOver");
+            // The mouse resting on a button, and what the button's click calls.
+            else if (words[0] == "hover")
+            {
+                Engine.Point(Find(words[1]));
+                Run(0.5f);
+            }
             else if (words[0] == "click")
             {
                 Find("Menu").SendMessage(words[1] + "Game");

@@ -161,7 +161,12 @@ public static class Scenes
         return reference;
     }
 
-    private static AudioSource Sound(string name, GameObject owner) => Obj(name, parent: owner.transform).AddComponent<AudioSource>();
+    private static AudioSource Sound(string name, GameObject owner)
+    {
+        var source = Obj(name, parent: owner.transform).AddComponent<AudioSource>();
+        source.clip = new AudioClip { name = name };
+        return source;
+    }
     private static GameObject Lamp(string name, GameObject machine) => Obj(name, parent: machine.transform).AddComponent<MeshRenderer>().gameObject;
 
     /// <summary>

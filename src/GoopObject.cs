@@ -77,7 +77,8 @@ public class GoopObject : MonoBehaviour
         {
             if (other.name.Contains("Soap"))
             {
-                _cleanAudio.Play();
+                // The clip plays apart from the blob, so destroying the blob does not cut it off.
+                AudioSource.PlayClipAtPoint(_cleanAudio.clip, transform.position);
                 // Listeners hear about the removal before the object is destroyed.
                 RemovedGoopEvent?.Invoke(this);
                 Destroy(gameObject);

@@ -102,7 +102,7 @@ public class Machine : MonoBehaviour
         if (_clogAmounts < _clogPoints.Length)
         {
             LeanTween.move(branch, _clogPoints[_clogAmounts], 0.5f);
-            LeanTween.rotate(branch, _clogPoints[_clogAmounts].position, 0.5f);
+            LeanTween.rotate(branch, _clogPoints[_clogAmounts].rotation.eulerAngles, 0.5f);
             branch.transform.SetParent(_clogPoints[_clogAmounts]);
             // Each branch adds 5 seconds: with the default 5, four branches give a 25 second
             // cooldown.

@@ -101,7 +101,7 @@ public class MamaDuck : MonoBehaviour
                 }
 
                 _progress.AmountDucklingsFound = ducklings;
-                if (ducklings <= 10)
+                if (ducklings >= 3)
                 {
                     _achievementManager.Ach_Collect3Ducklings();
                 }

@@ -170,7 +170,7 @@ public class PlayerController : MonoBehaviour
     private void CarryObject()
     {
         // Inside the key area, take does nothing; the key only comes by diving.
-        if (_interactable != null && _interactable.Carriable && !inKeyArea)
+        if (_interactable != null && _interactable.Carriable && !_interactable.Placed && !inKeyArea)
         {
             if (!_carrying)
             {
@@ -207,17 +207,18 @@ public class PlayerController : MonoBehaviour
                 {
                     Vector3 pos = new Vector3(_interactable.gameObject.transform.position.x, _carryingObjectYPos, _interactable.gameObject.transform.position.z);
                     LeanTween.move(_interactable.gameObject, pos, 0.2f);
+                    _interactable.gameObject.transform.SetParent(null);
                 }
 
-                _interactable.gameObject.transform.SetParent(null);
                 _interactable.TakeObject();
                 _carrying = false;
 
                 _plopAudio.Play();
 
+                // A placed branch stays kinematic on its clog point; anything dropped gets physics back.
                 Rigidbody rb = _interactable.gameObject.GetComponent<Rigidbody>();
-                rb.useGravity = true;
-                rb.isKinematic = false;
+                rb.useGravity = !_interactable.Placed;
+                rb.isKinematic = _interactable.Placed;
                 _carryingObjectYPos = 0f;
             }
         }
@@ -314,12 +315,12 @@ public class PlayerController : MonoBehaviour
 
     private void DucklingMovement()
     {
-        for (int i = 0; i < Ducklings.Count; i++)
+        for (int i = 0; i < Ducklings.Count && i + 1 < _lastPlayerPositions.Count; i++)
         {
             // The duckling keeps its own height; only X and Z follow the trail.
             Vector3 pos = new Vector3(_lastPlayerPositions[i + 1].x, Ducklings[i].gameObject.transform.position.y, _lastPlayerPositions[i + 1].z);
             Ducklings[i].gameObject.transform.position = Vector3.MoveTowards(Ducklings[i].gameObject.transform.position, pos, _speed * Time.deltaTime);
-            Ducklings[i].transform.forward = (Ducklings[i].gameObject.transform.position - pos).normalized;
+            Ducklings[i].transform.forward = (pos - Ducklings[i].gameObject.transform.position).normalized;
         }
     }
     #endregion
@@ -358,7 +359,8 @@ public class PlayerController : MonoBehaviour
         else if(tag == "Key")
         {
             inKeyArea = true;
-            _interactable = go.GetComponent<Interactable>();
+            if (!_carrying)
+                _interactable = go.GetComponent<Interactable>();
         }
     }
 
@@ -374,6 +376,12 @@ public class PlayerController : MonoBehaviour
         {
             _machine = null;
             _atMachine = false;
+        }
+        else if (tag == "Key")
+        {
+            inKeyArea = false;
+            if (!_carrying)
+                _interactable = null;
         }
     }
     #endregion

@@ -5,9 +5,10 @@ public class StartMenuButton : MonoBehaviour
     [SerializeField] private AudioSource _hoverAudio;
 
     /// <summary>
-    /// Unity only sends OnMouseOver when this object has a collider under the pointer.
+    /// Unity only sends OnMouseEnter when the pointer moves onto this object's collider, so the
+    /// sound plays once per hover.
     /// </summary>
-    public void OnMouseOver()
+    public void OnMouseEnter()
     {
         _hoverAudio.Play();
     }

@@ -209,6 +209,8 @@ public class TutorialManager : MonoBehaviour
 
         if (_currentText < _mamaDuckTextsIntro.Length)
         {
+            // A line still typing is stopped, so only the new line writes to the text.
+            if (_coroutineRunning) StopCoroutine(_typingCoroutine);
             _typingCoroutine = TypeSentence(_mamaDuckTextsIntro[_currentText], _textDialogue);
             _coroutineRunning = true;
             StartCoroutine(_typingCoroutine);

@@ -88,9 +88,14 @@ namespace UnityEngine
         public Bounds bounds => new(transform.position, size);
     }
 
+    public class AudioClip : Object { }
+
     public class AudioSource : Behaviour
     {
+        public AudioClip clip;
         public void Play() => Console.WriteLine("Sound: " + name);
+        /// <summary>Plays the clip on its own, apart from any object.</summary>
+        public static void PlayClipAtPoint(AudioClip clip, Vector3 position) => Console.WriteLine("Sound: " + clip.name);
     }
 
     public class Animator : Behaviour

@@ -18,6 +18,7 @@ namespace UnityEngine
         public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
 
         public static Vector3 zero => new(0, 0, 0);
+        public static Vector3 right => new(1, 0, 0);
         public static Vector3 up => new(0, 1, 0);
         public static Vector3 forward => new(0, 0, 1);
         public float magnitude => MathF.Sqrt(x * x + y * y + z * z);
@@ -66,6 +67,16 @@ namespace UnityEngine
 
         /// <summary>Turns by z, then x, then y degrees, as the engine does.</summary>
         public static Quaternion Euler(Vector3 euler) => Axis(euler.y, 0, 1, 0) * Axis(euler.x, 1, 0, 0) * Axis(euler.z, 0, 0, 1);
+
+        /// <summary>The x, y and z degrees that Euler turns back into this rotation.</summary>
+        public Vector3 eulerAngles
+        {
+            get
+            {
+                Vector3 f = this * Vector3.forward, r = this * Vector3.right, u = this * Vector3.up;
+                return new Vector3(-MathF.Asin(Math.Clamp(f.y, -1, 1)), MathF.Atan2(f.x, f.z), MathF.Atan2(r.y, u.y)) * Rad2Deg;
+            }
+        }
 
         /// <summary>Faces along forward with no roll; a zero vector gives the identity.</summary>
         public static Quaternion LookRotation(Vector3 forward, Vector3 upwards = default)

@@ -66,7 +66,7 @@ public class GameTests
     public void StartMenuHoverSoundsPlayLoadsThePondAndQuitStops()
     {
         Play("hover Play");
-        Assert.Contains("Sound: Play hover", _output.ToString());
+        Assert.Single(_output.ToString().Split('\n'), line => line.Contains("Sound: Play hover"));
         Play("click Quit");
         Assert.Contains("Quit", _output.ToString());
         Assert.True(Engine.Quit);
@@ -105,6 +105,7 @@ public class GameTests
         Play("move 0 1 2");
         Assert.True(At("Duckling 1").z > before + 2);
         Assert.Equal(0, At("Duckling 1").x, 3);
+        Assert.DoesNotContain("Exception", _output.ToString());
         Teleport(5, 0);
         Teleport(At("Duckling 5").x, At("Duckling 5").z);
         Assert.Equal(10, Player.Ducklings.Count);
@@ -182,8 +183,10 @@ public class GameTests
         Play("wait 0.4");
         Assert.Single(Blobs(1));
         Clog(1);
-        Vector3[] clogPoints = Engine.objects.Where(o => o.name == "Clog point").Take(5).Select(o => o.transform.position).ToArray();
-        Assert.All(clogPoints, point => Assert.Contains(Engine.objects, o => o.name == "Branch" && o.transform.position == point));
+        Play("take");
+        Transform[] clogPoints = Engine.objects.Where(o => o.name == "Clog point").Take(5).Select(o => o.transform).ToArray();
+        Assert.All(clogPoints, point => Assert.Contains(Engine.objects, o => o.name == "Branch" && o.transform.parent == point
+            && o.transform.position == point.position && o.GetComponent<Rigidbody>().isKinematic));
         Assert.Equal(1, Progress.ProgressCount);
         Assert.Equal("Red light", Find("Bulb").GetComponent<MeshRenderer>().material.name);
         Assert.Equal("Red light", Find("Robot light").GetComponent<MeshRenderer>().material.name);
@@ -244,6 +247,13 @@ public class GameTests
         Assert.True(Progress.Ach_Collect3Ducks.Done);
         Assert.Equal(10, Progress.AmountDucklingsFound);
         Assert.True(Find("Ending").activeSelf);
+
+        Program.Start();
+        InPond(0, 0);
+        for (int machine = 1; machine <= 3; machine++) Clog(machine);
+        Teleport(0, 47);
+        Assert.True(Find("Ending").activeSelf);
+        Assert.False(Progress.Ach_Collect3Ducks.Done);
     }
 
     [Fact]
@@ -257,12 +267,13 @@ public class GameTests
         TextMeshProUGUI text = Program.Find<TextMeshProUGUI>();
         Assert.True(take.enabled);
         Assert.NotEqual("You found my ducklings!", text.text);
+        Teleport(0, 10);
         Play("any");
-        Assert.Equal("You found my ducklings!", text.text);
+        Assert.Equal("Take the rock, then dive.", text.text);
         Assert.True(Find("Dialogue box").activeSelf);
         Play("any");
         Assert.False(Find("Dialogue box").activeSelf);
-        Play("move 0 1 0.5", "any", "any", "move 0 1 0.5", "take");
+        Play("move 0 1 0.5", "take");
         Assert.False(dive.enabled);
         Play("take");
         Assert.True(dive.enabled && !eat.enabled);
@@ -309,5 +320,12 @@ public class GameTests
         Teleport(0, 16.5f);
         Play("take");
         Assert.Null(Find("Key").transform.parent);
+        Teleport(0, 12.5f);
+        Play("take");
+        Assert.True(Player._carrying);
+        Teleport(0, 16.5f);
+        Teleport(0, 14.5f);
+        Play("take");
+        Assert.Null(Find("Rock").transform.parent);
     }
 }
