@@ -70,12 +70,8 @@ public static class Program
                 Engine.PressEscape();
                 Run(0.5f);
             }
-            // The mouse resting on a button, and what the button's click calls.
-            else if (words[0] == "hover")
-            {
-                Engine.Point(Find(words[1]));
-                Run(0.5f);
-            }
+            // The mouse moving onto a button, and what the button's click calls.
+            else if (words[0] == "hover") Find(words[1]).SendMessage("OnMouseEnter");
             else if (words[0] == "click")
             {
                 Find("Menu").SendMessage(words[1] + "Game");

@@ -28,7 +28,6 @@ namespace UnityEngine
         private static readonly List<InputAction> _input = new();
         private static readonly HashSet<(Collider, Collider)> _contacts = new();
         private static bool _escape;
-        private static GameObject _pointer, _pointed;
 
         public static bool Quit { get; set; }
         public static string Scene { get; private set; }
@@ -44,11 +43,9 @@ namespace UnityEngine
         public static void Stick(InputAction action, Vector2 value) => action.value = value;
         public static void Perform(InputAction action) => _input.Add(action);
         public static void PressEscape() => _escape = true;
-        /// <summary>Rests the mouse pointer on the object until it is moved again.</summary>
-        public static void Point(GameObject target) => _pointer = target;
 
         /// <summary>
-        /// One frame: input and the pointer's messages, FixedUpdate and the physics step, Update, then coroutines and tweens;
+        /// One frame: input, FixedUpdate and the physics step, Update, then coroutines and tweens;
         /// destroyed objects and a scene load go at its end.
         /// </summary>
         public static void Frame()
@@ -64,9 +61,6 @@ namespace UnityEngine
             _escape = false;
             foreach (InputAction action in _input.ToList()) action.Perform();
             _input.Clear();
-            if (_pointer != null && _pointer != _pointed) _pointer.SendMessage("OnMouseEnter");
-            _pointed = _pointer;
-            if (_pointer != null) _pointer.SendMessage("OnMouseOver");
             Broadcast("FixedUpdate");
             Simulate();
             Broadcast("Update");
