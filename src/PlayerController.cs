@@ -66,7 +66,7 @@ public class PlayerController : MonoBehaviour
     private void OnEnable()
     {
         PlayerTriggerListener.PlayerEnteredTriggerEvent += EnteredTrigger;
-        PlayerTriggerListener.PlayerLeftTriggereEvent += LeftTrigger;
+        PlayerTriggerListener.PlayerLeftTriggerEvent += LeftTrigger;
 
         _inputActions.P_Take.action.performed += OnTakePerformed;
         _inputActions.P_Eat.action.performed += OnEatPerformed;
@@ -77,7 +77,7 @@ public class PlayerController : MonoBehaviour
     private void OnDisable()
     {
         PlayerTriggerListener.PlayerEnteredTriggerEvent -= EnteredTrigger;
-        PlayerTriggerListener.PlayerLeftTriggereEvent -= LeftTrigger;
+        PlayerTriggerListener.PlayerLeftTriggerEvent -= LeftTrigger;
 
         _inputActions.P_Take.action.performed -= OnTakePerformed;
         _inputActions.P_Eat.action.performed -= OnEatPerformed;

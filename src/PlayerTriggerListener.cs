@@ -8,7 +8,7 @@ public class PlayerTriggerListener : MonoBehaviour
 {
     #region Events
     public static event System.Action<string, GameObject> PlayerEnteredTriggerEvent;
-    public static event System.Action<string, GameObject> PlayerLeftTriggereEvent;
+    public static event System.Action<string, GameObject> PlayerLeftTriggerEvent;
     #endregion
 
     #region Unity Methods
@@ -19,7 +19,7 @@ public class PlayerTriggerListener : MonoBehaviour
 
     private void OnTriggerExit(Collider other)
     {
-        if (!other.CompareTag("Untagged")) PlayerLeftTriggereEvent?.Invoke(other.tag, other.gameObject);
+        if (!other.CompareTag("Untagged")) PlayerLeftTriggerEvent?.Invoke(other.tag, other.gameObject);
     }
     #endregion
 }
