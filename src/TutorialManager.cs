@@ -225,11 +225,11 @@ public class TutorialManager : MonoBehaviour
 
     private IEnumerator TypeSentence(string sentence, TextMeshProUGUI text)
     {
-        text.GetComponent<TextMeshProUGUI>().text = "";
-        foreach (char letter in sentence.ToCharArray())
+        text.text = "";
+        foreach (char letter in sentence)
         {
             Thread.Sleep(25);
-            text.GetComponent<TextMeshProUGUI>().text += letter;
+            text.text += letter;
             // Yields once per letter, so a 40-letter line needs 40 frames.
             yield return null;
         }
