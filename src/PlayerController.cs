@@ -215,7 +215,8 @@ public class PlayerController : MonoBehaviour
 
                 _plopAudio.Play();
 
-                // A placed branch stays kinematic on its clog point; anything dropped gets physics back.
+                // A placed branch stays kinematic on its clog point; anything dropped gets physics
+                // back.
                 Rigidbody rb = _interactable.gameObject.GetComponent<Rigidbody>();
                 rb.useGravity = !_interactable.Placed;
                 rb.isKinematic = _interactable.Placed;
